@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -175,8 +176,8 @@ namespace CDRSettings.Tests
 					Ui.Click(main, "Edit", "Add Default Data Settings");
 				string[] categories = Ui.CategoriesInFile(strPath);
 				Assert.Equal(6, categories.Length);
-				Assert.Equal(categories.Length, new System.Collections.Generic.HashSet<string>(categories).Count);
-				Assert.Equal(new[] { "1", "2", "3", "4", "5" }, System.Array.ConvertAll(Ui.SettingsInFile(strPath, strModules), row => row.Split('|')[0]));
+				Assert.Equal(6, categories.Distinct().Count());
+				Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Ui.SettingsInFile(strPath, strModules).Select(row => row.Split('|')[0]));
 				Assert.Contains(strModules, Ui.Nodes(main));
 				main.Close();
 			});
