@@ -17,14 +17,12 @@ namespace CDRSettings.Tests
 		public void SelectingNodeListsItsSettings()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, "A");
 				Assert.Equal(new[] { "s1|string|one", "s2|int|2" }, Ui.Rows(main));
 				Ui.Select(main, strQuoted);
 				Assert.Equal(new[] { "q|string|quoted" }, Ui.Rows(main));
-				main.Close();
 			});
 		}
 
@@ -32,9 +30,8 @@ namespace CDRSettings.Tests
 		public void ModifyWritesNewTypeAndValue()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, strQuoted);
 				Ui.SelectRow(main, "q");
 				string strShown = null;
@@ -50,7 +47,6 @@ namespace CDRSettings.Tests
 				Assert.Equal("q|string|quoted", strShown);
 				Assert.Equal(new[] { "q|int|7" }, Ui.SettingsInFile(strPath, strQuoted));
 				Assert.Equal(new[] { "q|int|7" }, Ui.Rows(main));
-				main.Close();
 			});
 		}
 
@@ -58,9 +54,8 @@ namespace CDRSettings.Tests
 		public void ModifyWithNewNameRenames()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, "A");
 				Ui.SelectRow(main, "s1");
 				using(new Answers(dialog =>
@@ -71,7 +66,6 @@ namespace CDRSettings.Tests
 					Ui.Click(main, "Edit", "Modify Setting");
 				Assert.Equal(new[] { "renamed|string|one", "s2|int|2" }, Ui.SettingsInFile(strPath, "A"));
 				Assert.Equal(new[] { "renamed|string|one", "s2|int|2" }, Ui.Rows(main));
-				main.Close();
 			});
 		}
 
@@ -79,9 +73,8 @@ namespace CDRSettings.Tests
 		public void InsertAddsSettingOnOkAndNothingOnCancel()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, "A");
 				using(new Answers(Ui.Cancel))
 					Ui.Click(main, "Edit", "Insert Setting");
@@ -97,7 +90,6 @@ namespace CDRSettings.Tests
 				}))
 					Ui.Click(main, "Edit", "Insert Setting");
 				Assert.Equal(new[] { "s1|string|one", "s2|int|2", "s3|string|three" }, Ui.SettingsInFile(strPath, "A"));
-				main.Close();
 			});
 		}
 
@@ -105,9 +97,8 @@ namespace CDRSettings.Tests
 		public void DeleteSettingRemovesItOnlyAfterYes()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, "A");
 				Ui.SelectRow(main, "s1");
 				using(new Answers(Ui.Reply(DialogResult.No)))
@@ -118,7 +109,6 @@ namespace CDRSettings.Tests
 					Ui.Click(main, "Edit", "Delete Setting");
 				Assert.Equal(new[] { "s2|int|2" }, Ui.SettingsInFile(strPath, "A"));
 				Assert.Equal(new[] { "s2|int|2" }, Ui.Rows(main));
-				main.Close();
 			});
 		}
 
@@ -126,15 +116,13 @@ namespace CDRSettings.Tests
 		public void DeleteKeyRemovesCategoryAndDirectChildren()
 		{
 			string strPath = Ui.WriteSettings("<CDRSettings><category name=\"A\"/><category name=\"A\\B\"/><category name=\"D\"/></CDRSettings>");
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, "A");
 				using(new Answers(Ui.Reply(DialogResult.Yes)))
 					Ui.Click(main, "Edit", "Delete Key");
 				Assert.Equal(new[] { "D" }, Ui.CategoriesInFile(strPath));
 				Assert.Equal(new[] { "D" }, Ui.Nodes(main));
-				main.Close();
 			});
 		}
 
@@ -142,9 +130,8 @@ namespace CDRSettings.Tests
 		public void NewKeyAddsCategoryUnderSelection()
 		{
 			string strPath = Ui.WriteSettings("<CDRSettings><category name=\"A\"/></CDRSettings>");
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Select(main, "A");
 				using(new Answers(Ui.Cancel))
 					Ui.Click(main, "Edit", "New Key");
@@ -160,7 +147,6 @@ namespace CDRSettings.Tests
 					Ui.Click(main, "Edit", "New Key");
 				Assert.Equal(new[] { "A", "A\\Sub", "A\\X\\Y" }, Ui.CategoriesInFile(strPath));
 				Assert.Equal(new[] { "A", "A\\Sub", "A\\X", "A\\X\\Y" }, Ui.Nodes(main));
-				main.Close();
 			});
 		}
 
@@ -169,9 +155,8 @@ namespace CDRSettings.Tests
 		{
 			string strPath = Ui.WriteSettings("<CDRSettings/>");
 			string strModules = "Software\\Melretra Technologies, Inc.\\CDR\\Modules";
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				using(new Answers(Ui.Reply(DialogResult.Yes)))
 					Ui.Click(main, "Edit", "Add Default Data Settings");
 				string[] categories = Ui.CategoriesInFile(strPath);
@@ -179,7 +164,6 @@ namespace CDRSettings.Tests
 				Assert.Equal(6, categories.Distinct().Count());
 				Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Ui.SettingsInFile(strPath, strModules).Select(row => row.Split('|')[0]));
 				Assert.Contains(strModules, Ui.Nodes(main));
-				main.Close();
 			});
 		}
 	}

@@ -12,14 +12,12 @@ namespace CDRSettings.Tests
 		public void OpenLoadsCategoryPathsAsOneTree()
 		{
 			string strPath = Ui.WriteSettings("<CDRSettings><category name=\"A\\B\"/><category name=\"A\\C\"/></CDRSettings>");
-			Ui.Run(() =>
+			Ui.Run(Path.Combine(Path.GetDirectoryName(strPath), "missing.xml"), main =>
 			{
-				frmMain main = Ui.Start(Path.Combine(Path.GetDirectoryName(strPath), "missing.xml"));
 				Assert.Empty(Ui.Nodes(main));
 				using(new Answers(Ui.Enter(strPath)))
 					Ui.Click(main, "File", "Open");
 				Assert.Equal(new[] { "A", "A\\B", "A\\C" }, Ui.Nodes(main));
-				main.Close();
 			});
 		}
 
@@ -43,13 +41,11 @@ namespace CDRSettings.Tests
 		public void ReloadPicksUpChangeOnDisk()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				File.WriteAllText(strPath, "<CDRSettings><category name=\"A\"/><category name=\"B\"/></CDRSettings>");
 				Ui.Click(main, "File", "Reload");
 				Assert.Equal(new[] { "A", "B" }, Ui.Nodes(main));
-				main.Close();
 			});
 		}
 
@@ -58,16 +54,14 @@ namespace CDRSettings.Tests
 		{
 			string strPath = Ui.WriteSettings(strSettings);
 			string strCopy = Path.Combine(Path.GetDirectoryName(strPath), "copy.xml");
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				using(new Answers(Ui.Reply(DialogResult.OK)))
 					Ui.Click(main, "File", "Save Formatted");
 				Assert.Matches("\n  <category name=\"A\">\r?\n    <setting name=\"s\"", File.ReadAllText(strPath));
 				using(new Answers(Ui.Enter(strCopy), Ui.Reply(DialogResult.OK)))
 					Ui.Click(main, "File", "Save As");
 				Assert.Equal(File.ReadAllText(strPath), File.ReadAllText(strCopy));
-				main.Close();
 			});
 		}
 
@@ -75,9 +69,8 @@ namespace CDRSettings.Tests
 		public void QuitClosesWindow()
 		{
 			string strPath = Ui.WriteSettings(strSettings);
-			Ui.Run(() =>
+			Ui.Run(strPath, main =>
 			{
-				frmMain main = Ui.Start(strPath);
 				Ui.Click(main, "File", "Quit");
 				Assert.True(main.IsDisposed);
 			});

@@ -49,14 +49,21 @@ namespace CDRSettings.Tests
 			return strPath;
 		}
 
-		/// <summary>Starts the editor on a settings file as Main does, and shows its window.</summary>
-		public static frmMain Start(string strPath)
+		/// <summary>
+		/// Starts the editor on a settings file as Main does, shows its window, runs body on it
+		/// on the UI thread, and closes it.
+		/// </summary>
+		public static void Run(string strPath, Action<frmMain> body)
 		{
-			frmMain main = new frmMain();
-			if(main.LoadXMLSettings(strPath))
-				main.PopulateCategories();
-			main.Show();
-			return main;
+			Run(() =>
+			{
+				frmMain main = new frmMain();
+				if(main.LoadXMLSettings(strPath))
+					main.PopulateCategories();
+				main.Show();
+				try { body(main); }
+				finally { main.Dispose(); }
+			});
 		}
 
 		/// <summary>Clicks a menu item named by its texts, without accelerators and dots.</summary>
