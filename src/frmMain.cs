@@ -426,11 +426,21 @@ namespace CDRSettings
 				// method returns false without loading.
 				Mutex mutex = new Mutex(false, this.XML_GLOBAL_MUTEX);
 				if(!mutex.WaitOne(1000, false))
+				{
+					mutex.Close();
 					return false;
+				}
 
-				m_xmlDocSettings.Load(strFilePath);
-				mutex.ReleaseMutex();
-				mutex.Close();
+				// The lock is released also when the file cannot be read or parsed.
+				try
+				{
+					m_xmlDocSettings.Load(strFilePath);
+				}
+				finally
+				{
+					mutex.ReleaseMutex();
+					mutex.Close();
+				}
 
 				// The path is recorded before the root check, so a file with another root element
 				// still becomes the current path.
@@ -443,6 +453,14 @@ namespace CDRSettings
 				else bResult = false;
 			}
 			catch(XmlException ex)
+			{
+				System.Windows.Forms.MessageBox.Show(this, ex.Message);
+			}
+			catch(IOException ex)
+			{
+				System.Windows.Forms.MessageBox.Show(this, ex.Message);
+			}
+			catch(UnauthorizedAccessException ex)
 			{
 				System.Windows.Forms.MessageBox.Show(this, ex.Message);
 			}
@@ -459,22 +477,41 @@ namespace CDRSettings
 			{
 				Mutex mutex = new Mutex(false, this.XML_GLOBAL_MUTEX);
 				if(!mutex.WaitOne(1000, false))
+				{
+					mutex.Close();
 					return false;
+				}
 
 				// A null encoding makes the writer use UTF-8. Indented formatting is why the menu
-				// item is called Save Formatted.
-				XmlTextWriter xw = new XmlTextWriter(strDestinationFilePath, null);
-				xw.Formatting = Formatting.Indented;
-				m_xmlDocSettings.Save(xw);
-				xw.Flush();
-				xw.Close();
-	
-				mutex.ReleaseMutex();
-				mutex.Close();
+				// item is called Save Formatted. The writer and the lock are released also when
+				// the file cannot be written.
+				XmlTextWriter xw = null;
+				try
+				{
+					xw = new XmlTextWriter(strDestinationFilePath, null);
+					xw.Formatting = Formatting.Indented;
+					m_xmlDocSettings.Save(xw);
+					xw.Flush();
+				}
+				finally
+				{
+					if(xw != null)
+						xw.Close();
+					mutex.ReleaseMutex();
+					mutex.Close();
+				}
 
 				bResult = true;
 			}
 			catch(XmlException ex)
+			{
+				System.Windows.Forms.MessageBox.Show(this, ex.Message);
+			}
+			catch(IOException ex)
+			{
+				System.Windows.Forms.MessageBox.Show(this, ex.Message);
+			}
+			catch(UnauthorizedAccessException ex)
 			{
 				System.Windows.Forms.MessageBox.Show(this, ex.Message);
 			}
@@ -570,6 +607,9 @@ namespace CDRSettings
 			try
 			{
 				listSettings.Items.Clear();
+				// After a failed load there is no document to query, and the list stays empty.
+				if(m_xmlDocNavigator == null)
+					return;
 
 				// The full path must match a name attribute exactly, and only the first match is
 				// shown. Each row's Tag keeps this path for later modify and delete calls.
@@ -671,10 +711,12 @@ namespace CDRSettings
 				return;
 
 			// The category path is captured before the reload. The selected rows are then removed
-			// by category and name, and rows already gone from the file are skipped.
+			// by category and name, and rows already gone from the file are skipped. If the file
+			// cannot be reloaded, nothing is removed or saved.
 			string nodeName = treeNodes.SelectedNode.FullPath;
 
-			LoadXMLSettings(m_strSettingsFilePath);
+			if(!LoadXMLSettings(m_strSettingsFilePath))
+				return;
 
 			foreach(ListViewItem itmConfig in listSettings.SelectedItems)
 			{
@@ -758,20 +800,17 @@ namespace CDRSettings
 			if(DialogResult.No == MessageBox.Show("Are you sure you want to delete the " + tnSelected.Text + " category and all of its settings?", @"CDRSettings", MessageBoxButtons.YesNo))
 				return;
 
-			// delete any subchildren to avoid an explicit expand later.
-			LoadXMLSettings(this.m_strSettingsFilePath);
-			// Only the direct child nodes of the selection and the selection itself are removed
-			// here. Each one is matched by exact full path.
-			foreach(TreeNode tn in tnSelected.Nodes)
+			// delete any subchildren to avoid an explicit expand later. If the file cannot be
+			// reloaded, nothing is removed or saved.
+			if(!LoadXMLSettings(this.m_strSettingsFilePath))
+				return;
+			// Every category below the selection, at any depth, is removed: its name starts with
+			// the selection's full path and a backslash.
+			XmlNode node;
+			while((node = m_xmlDocSettings.SelectSingleNode(@"//category[starts-with(@name,"+XPathLiteral(strKey + @"\")+@")]")) != null)
 			{
-				strKey = tn.FullPath;
-
-				XmlNode node = m_xmlDocSettings.SelectSingleNode(@"//category[@name="+XPathLiteral(strKey)+@"]");
-				if(node != null)
-				{ 
-					XmlNode nodeParent = node.ParentNode;
-					nodeParent.RemoveChild(node); 
-				}
+				XmlNode nodeParent = node.ParentNode;
+				nodeParent.RemoveChild(node); 
 			}
 
 			// delete selected category.
@@ -804,8 +843,9 @@ namespace CDRSettings
 		private void menuFileSaveFormatted_Click(object sender, System.EventArgs e)
 		{
 			// The file is reloaded first, so this rewrites the on-disk content indented rather
-			// than the in-memory document.
-			this.LoadXMLSettings(m_strSettingsFilePath);
+			// than the in-memory document. If it cannot be reloaded, nothing is written.
+			if(!this.LoadXMLSettings(m_strSettingsFilePath))
+				return;
 			if(this.SaveFormattedXML(m_strSettingsFilePath))
 				MessageBox.Show(this, "The CDR Settings have been saved to the following file:\n"+ m_strSettingsFilePath, "CDRSettings"); 
 		}

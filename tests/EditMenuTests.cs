@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -113,16 +114,38 @@ namespace CDRSettings.Tests
 		}
 
 		[Fact]
-		public void DeleteKeyRemovesCategoryAndDirectChildren()
+		public void DeleteKeyRemovesCategoryAndAllBelowIt()
 		{
-			string strPath = Ui.WriteSettings("<CDRSettings><category name=\"A\"/><category name=\"A\\B\"/><category name=\"D\"/></CDRSettings>");
+			string strPath = Ui.WriteSettings("<CDRSettings><category name=\"A\"/><category name=\"A\\B\"/><category name=\"A\\B\\C\"/><category name=\"AB\"/></CDRSettings>");
 			Ui.Run(strPath, main =>
 			{
 				Ui.Select(main, "A");
 				using(new Answers(Ui.Reply(DialogResult.Yes)))
 					Ui.Click(main, "Edit", "Delete Key");
-				Assert.Equal(new[] { "D" }, Ui.CategoriesInFile(strPath));
-				Assert.Equal(new[] { "D" }, Ui.Nodes(main));
+				Assert.Equal(new[] { "AB" }, Ui.CategoriesInFile(strPath));
+				Assert.Equal(new[] { "AB" }, Ui.Nodes(main));
+			});
+		}
+
+		[Fact]
+		public void EditsAfterAFailedReloadLeaveTheFileAlone()
+		{
+			const string strBroken = "<CDRSettings><category name=\"A\">";
+			string strPath = Ui.WriteSettings(strSettings);
+			Ui.Run(strPath, main =>
+			{
+				Ui.Select(main, "A");
+				Ui.SelectRow(main, "s1");
+				File.WriteAllText(strPath, strBroken);
+				using(new Answers(Ui.Reply(DialogResult.Yes), Ui.Reply(DialogResult.OK)))
+					Ui.Click(main, "Edit", "Delete Setting");
+				using(new Answers(Ui.Reply(DialogResult.Yes), Ui.Reply(DialogResult.OK)))
+					Ui.Click(main, "Edit", "Delete Key");
+				using(new Answers(Ui.Reply(DialogResult.OK)))
+					Ui.Click(main, "File", "Save Formatted");
+				Assert.Equal(strBroken, File.ReadAllText(strPath));
+				Ui.Select(main, strQuoted);
+				Assert.Empty(Ui.Rows(main));
 			});
 		}
 

@@ -22,7 +22,7 @@ namespace CDRSettings.Tests
 		}
 
 		[Fact]
-		public void LoadRefusesMissingForeignAndMalformedFiles()
+		public void FailedLoadAndSaveReturnFalseAndFreeTheLock()
 		{
 			string strForeign = Ui.WriteSettings("<Other><category name=\"A\"/></Other>");
 			string strMalformed = Ui.WriteSettings("<CDRSettings><category name=\"A\"></CDRSettings>");
@@ -33,6 +33,10 @@ namespace CDRSettings.Tests
 				Assert.False(main.LoadXMLSettings(strForeign));
 				using(new Answers(Ui.Reply(DialogResult.OK)))
 					Assert.False(main.LoadXMLSettings(strMalformed));
+				Assert.True(Ui.LockIsFree(main));
+				using(new Answers(Ui.Reply(DialogResult.OK)))
+					Assert.False(main.SaveFormattedXML(Path.Combine(strMalformed + ".missing", "CDRSettings.xml")));
+				Assert.True(Ui.LockIsFree(main));
 				main.Dispose();
 			});
 		}

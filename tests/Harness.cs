@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -64,6 +65,21 @@ namespace CDRSettings.Tests
 				try { body(main); }
 				finally { main.Dispose(); }
 			});
+		}
+
+		/// <summary>Whether another thread can take the settings file's lock now.</summary>
+		public static bool LockIsFree(frmMain main)
+		{
+			return Task.Run(() =>
+			{
+				using(Mutex mutex = new Mutex(false, main.XML_GLOBAL_MUTEX))
+				{
+					bool bFree = mutex.WaitOne(0);
+					if(bFree)
+						mutex.ReleaseMutex();
+					return bFree;
+				}
+			}).Result;
 		}
 
 		/// <summary>Clicks a menu item named by its texts, without accelerators and dots.</summary>
@@ -157,7 +173,8 @@ namespace CDRSettings.Tests
 
 	/// <summary>
 	/// Answers the modal dialogs that open while it is alive, one step each in turn, from a
-	/// timer on the UI thread. Dispose checks that every step was taken.
+	/// timer on the UI thread. A dialog beyond the steps is cancelled and fails the test. Dispose
+	/// checks that every step was taken.
 	/// </summary>
 	internal sealed class Answers : IDisposable
 	{
@@ -177,7 +194,7 @@ namespace CDRSettings.Tests
 		private void OnTick(object sender, EventArgs e)
 		{
 			Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-			if(m_steps.Count == 0 || dialog == null || dialog == m_last)
+			if(dialog == null || dialog == m_last)
 				return;
 			m_last = dialog;
 			try { m_steps.Dequeue()(dialog); }
