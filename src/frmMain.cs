@@ -887,25 +887,25 @@ namespace CDRSettings
 
                 String strAppDataFolder = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
         		CDRXMLFile file = new CDRXMLFile(ref m_xmlDocSettings);
-                String strCDRDataDll = @"Software\Melretra Technologies, Inc.\CDR\";
+                String strCDRKey = @"Software\Melretra Technologies, Inc.\CDR\";
                 String strCDRAppDataMelretra = strAppDataFolder + @"\Melretra Technologies\CDR\";
-                String strAppDataMelretra = Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + @"\Melretra Technologies\CDR Dicom For Windows\";
+                String strProgramFilesMelretra = Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + @"\Melretra Technologies\CDR Dicom For Windows\";
 
-                file.SetSetting(strCDRDataDll + @"Data", "Library", "string", @"CDRDataDB");
+                file.SetSetting(strCDRKey + @"Data", "Library", "string", @"CDRDataDB");
                 file.SetSetting(@"Software\Melretra Technologies, Inc.\CDRDataDB\Database", "DSN", "string", @"ODBC;DSN=CDRData;UID=sa;PWD=YOUR_PASSWORD");
-                file.SetSetting(strCDRDataDll + @"Directories", "Viewsets", "string", strCDRAppDataMelretra + @"ViewSets");
-                file.SetSetting(strCDRDataDll + @"Directories", "ReportsRoot", "string", strCDRAppDataMelretra + @"Reports\");
-                file.SetSetting(strCDRDataDll + @"Directories", "CDRDentInfo", "string", strCDRAppDataMelretra);
-                file.SetSetting(strCDRDataDll + @"Directories", "CDRCustNotes", "string", strCDRAppDataMelretra);
-                file.SetSetting(strCDRDataDll + @"Help", "CDRDataAdmin", "string", strAppDataMelretra + @"CDRDataAdmin.chm");
-                file.SetSetting(strCDRDataDll + @"Help", "CDRHelp", "string", strAppDataMelretra + @"CDRHelp.chm");
-                file.SetSetting(strCDRDataDll + @"Help", "CDRServer", "string", strAppDataMelretra + @"CDRServer.chm");
-                file.SetSetting(strCDRDataDll + @"Help", "CDRCeph", "string", strAppDataMelretra + @"CephHelp.chm");
-                file.SetSetting(strCDRDataDll + @"Modules", "1", "string", @"{6C9D8966-37F2-11D5-81CB-00B0D0403E92}");
-                file.SetSetting(strCDRDataDll + @"Modules", "2", "string", @"{12B2A260-86C5-11D5-B512-00B0D0403EC5}");
-                file.SetSetting(strCDRDataDll + @"Modules", "3", "string", @"{75113DD1-6F33-4879-95B9-B916230FFC54}");
-                file.SetSetting(strCDRDataDll + @"Modules", "4", "string", @"{FCF0C534-2917-4756-8326-5A5DFC0A501A}");
-                file.SetSetting(strCDRDataDll + @"Modules", "5", "string", @"{B008614F-983E-11D5-BEB2-00A0CC5C3A06}");
+                file.SetSetting(strCDRKey + @"Directories", "Viewsets", "string", strCDRAppDataMelretra + @"ViewSets");
+                file.SetSetting(strCDRKey + @"Directories", "ReportsRoot", "string", strCDRAppDataMelretra + @"Reports\");
+                file.SetSetting(strCDRKey + @"Directories", "CDRDentInfo", "string", strCDRAppDataMelretra);
+                file.SetSetting(strCDRKey + @"Directories", "CDRCustNotes", "string", strCDRAppDataMelretra);
+                file.SetSetting(strCDRKey + @"Help", "CDRDataAdmin", "string", strProgramFilesMelretra + @"CDRDataAdmin.chm");
+                file.SetSetting(strCDRKey + @"Help", "CDRHelp", "string", strProgramFilesMelretra + @"CDRHelp.chm");
+                file.SetSetting(strCDRKey + @"Help", "CDRServer", "string", strProgramFilesMelretra + @"CDRServer.chm");
+                file.SetSetting(strCDRKey + @"Help", "CDRCeph", "string", strProgramFilesMelretra + @"CephHelp.chm");
+                file.SetSetting(strCDRKey + @"Modules", "1", "string", @"{6C9D8966-37F2-11D5-81CB-00B0D0403E92}");
+                file.SetSetting(strCDRKey + @"Modules", "2", "string", @"{12B2A260-86C5-11D5-B512-00B0D0403EC5}");
+                file.SetSetting(strCDRKey + @"Modules", "3", "string", @"{75113DD1-6F33-4879-95B9-B916230FFC54}");
+                file.SetSetting(strCDRKey + @"Modules", "4", "string", @"{FCF0C534-2917-4756-8326-5A5DFC0A501A}");
+                file.SetSetting(strCDRKey + @"Modules", "5", "string", @"{B008614F-983E-11D5-BEB2-00A0CC5C3A06}");
                 file.SetSetting(@"Software\Melretra Technologies, Inc.\CDR\VIDEO", "Driver", "string", @"vidwdm.dll");
 
                 // Make sure we have a settings file path!
