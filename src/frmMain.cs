@@ -911,9 +911,8 @@ namespace CDRSettings
                 // Make sure we have a settings file path!
                 if(m_strSettingsFilePath == null || m_strSettingsFilePath == String.Empty)
                 {
-                    string strAppDataFolder2 = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                     string strSettingsFile = "Melretra Technologies\\CDR\\CDRSettings.xml";
-                    string strSettingsPath = strAppDataFolder2 + "\\"+ strSettingsFile;
+                    string strSettingsPath = strAppDataFolder + "\\"+ strSettingsFile;
                     this.m_strSettingsFilePath = strSettingsPath;
                 }
 
